@@ -215,7 +215,7 @@ namespace DataReports.Design
 		{
 			if (_Type_pm == ControlType.Label)
 				return (IComponent)_host_pm.CreateComponent(typeof(obtaDexLabel));
-            if (_Type_pm == ControlType.Input)
+            if (_Type_pm == ControlType.TextBox)
                 return (IComponent)_host_pm.CreateComponent(typeof(obtaDexTextBox));
 			if (_Type_pm == ControlType.Barcode)
 				return (IComponent)_host_pm.CreateComponent(typeof(obtaDexBarcode));

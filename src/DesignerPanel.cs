@@ -68,9 +68,9 @@ namespace DataReports.Design
 
         private ReportRootDesigner_zm _RD_pm;
 
-        private obtaDexSections _SectionsAdded_pm;
-        private obtaDexSections _SectionsRemoved_pm;
-        private obtaDexControls _ControlsAdded_pm;
+        private SectionCollection _SectionsAdded_pm;
+        private SectionCollection _SectionsRemoved_pm;
+        private obtaDexControlCollection _ControlsAdded_pm;
         private ArrayList _vsGroupList_pm;
         private DesignerSection _vsDesignerSection_pm;
 
@@ -97,9 +97,9 @@ namespace DataReports.Design
 
             _IsVsInternal_pm = true;
 
-            _SectionsAdded_pm = new obtaDexSections();
-            _SectionsRemoved_pm = new obtaDexSections();
-            _ControlsAdded_pm = new obtaDexControls();
+            _SectionsAdded_pm = new SectionCollection();
+            _SectionsRemoved_pm = new SectionCollection();
+            _ControlsAdded_pm = new obtaDexControlCollection();
             _vsGroupList_pm = new ArrayList();
 
             Initialize_pm();

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using dbATReport = DataReports.obtaDexReport;
 
 namespace DataReports.Design {
 		//CLASE ENCARGADA DE CONTROLAR EL DISEÑO DEL REPORTE
@@ -73,7 +74,7 @@ namespace DataReports.Design {
 			SetBodyImage_pm(_BodyRect_pm.Width, _BodyRect_pm.Height);
 
 			//Cuando agrego una banda de grupo muestra un icono
-			if (section_pm.Type == SectionType.GroupBand) {
+			if (section_pm.Type == SectionType.GroupHeader) {
 				_dbIcon_pm = dbIcon_pm;
 			}
 			DoSide();
@@ -338,7 +339,7 @@ namespace DataReports.Design {
 
 					q++;
 					GapUnit_pm = 0;
-				} else if (_report_pm.ReportUnits == ReportUnits.inch) {
+				} else if (_report_pm.ReportUnits == ReportUnits.Inch) {
 
 					g.DrawLine(SystemPens.ControlText, _SideX - 1f, i, _SideX + 1f, i);
 				}

@@ -85,7 +85,7 @@ namespace DataReports.Design
 			this.imageList1.Images.SetKeyName(3, "Barcode");
 			this.imageList1.Images.SetKeyName(4, "Chart");
 			this.imageList1.Images.SetKeyName(5, "Picture");
-			this.imageList1.Images.SetKeyName(6, "RichTextField");
+			this.imageList1.Images.SetKeyName(6, "RichText");
 			this.imageList1.Images.SetKeyName(7, "Line");
 			this.imageList1.Images.SetKeyName(8, "Shape");
 			this.imageList1.Images.SetKeyName(9, "PageBreak");

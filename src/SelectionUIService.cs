@@ -8,6 +8,10 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using dbATReport = DataReports.obtaDexReport;
+using dbATControl = DataReports.obtaDexControl;
+using dbATLine = DataReports.obtaDexLine;
+using dbATChart = DataReports.obtaDexChart;
 
 namespace DataReports.Design
 {
@@ -1288,7 +1292,7 @@ namespace DataReports.Design
                         BinaryFormatter _binFormatter_pm = new BinaryFormatter();
                         _binFormatter_pm.Serialize(_streamData_pm, _serializationData_pm);
                         _streamData_pm.Seek(0, SeekOrigin.Begin);
-                        IDataObject _dataObject_pm = new DataObject("DBAT_CONTROLCOMPONENTS", _streamData_pm);
+                        IDataObject _dataObject_pm = new DataObject("OBTADEX_CONTROLCOMPONENTS", _streamData_pm);
                         Clipboard.SetDataObject(_dataObject_pm);
                     }
                 }
@@ -1332,7 +1336,7 @@ namespace DataReports.Design
 
                     if (_dataObject_pm != null)
                     {
-                        object _oSerializedObject_pm = _dataObject_pm.GetData("DBAT_CONTROLCOMPONENTS");
+                        object _oSerializedObject_pm = _dataObject_pm.GetData("OBTADEX_CONTROLCOMPONENTS");
                         if (_oSerializedObject_pm is Stream)
                         {
                             Section _des_sel_Section_pm = _DesignSection_pm.Section;
