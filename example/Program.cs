@@ -29,6 +29,7 @@ namespace Example
             SplitContainer right = new SplitContainer();
             right.Dock = DockStyle.Right;
             right.Width = 260;
+            right.SplitterDistance = 300;
             right.Orientation = Orientation.Horizontal;
             right.Panel1.Controls.Add(side);
             right.Panel2.Controls.Add(_Designer_pm.PropertyGrid);
@@ -69,11 +70,11 @@ namespace Example
     }
 
     /// <summary>The program's toolbox: the designer's tools in the "DataReports" category.</summary>
-    internal class Toolbox : ListBox, IToolboxService
+    public class Toolbox : ListBox, IToolboxService
     {
         private const string Category_pm = "DataReports";
 
-        internal Toolbox()
+        public Toolbox()
         {
             AddTool_pm("Label", typeof(obtaDexLabel));
             AddTool_pm("TextBox", typeof(obtaDexTextBox));
