@@ -23,16 +23,15 @@ namespace Example
             _Designer_pm.InitializeDesigner(toolbox, null, null, null, null, null, null, null, null, null);
 
             TabControl side = new TabControl();
-            side.Dock = DockStyle.Fill;
+            side.Dock = DockStyle.Top;
+            side.Height = 300;
             AddPage_pm(side, "Explorer", _Designer_pm.ReportExplorer);
             AddPage_pm(side, "Fields", _Designer_pm.DataFieldExplorer);
-            SplitContainer right = new SplitContainer();
+            Panel right = new Panel();
             right.Dock = DockStyle.Right;
             right.Width = 260;
-            right.SplitterDistance = 300;
-            right.Orientation = Orientation.Horizontal;
-            right.Panel1.Controls.Add(side);
-            right.Panel2.Controls.Add(_Designer_pm.PropertyGrid);
+            right.Controls.Add(_Designer_pm.PropertyGrid);
+            right.Controls.Add(side);
             toolbox.Dock = DockStyle.Left;
             toolbox.Width = 120;
 
