@@ -57,6 +57,15 @@ namespace DataReports
         {
             ReadProperties_pm(root, r, null, host);
             r.DataAdapter = ReadAdapter_pm(root.Element("DataAdapter"));
+            // The old cross-section controls leave the container, so that their names are free
+            // again and the designer drops them.
+            if (host != null)
+            {
+                foreach (CrossSectionControl c in r.CrossSectionControls.ToArray())
+                {
+                    host.Container.Remove(c);
+                }
+            }
             r.CrossSectionControls.Clear();
             foreach (XElement se in root.Elements("Section"))
             {

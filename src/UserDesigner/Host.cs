@@ -61,16 +61,27 @@ namespace DataReports.Design.UserDesigner
             get { return _RootDesigner_pm.Panel; }
         }
 
+        /// <summary>
+        /// Selects the report first: the load removes the old cross-section controls when the
+        /// panel has no bands, and a selected one would then be deselected with a repaint.
+        /// </summary>
         public void LoadReport(string fileName, string password)
         {
+            SelectRoot_pm();
             DesignPanel.LoadLayout(fileName, this, password);
             DesignPanel.OnLayoutChanged(LayoutChangedType.ReportLoad);
         }
 
         public void LoadReport(Stream stream, string password)
         {
+            SelectRoot_pm();
             DesignPanel.LoadLayout(ref stream, this, password);
             DesignPanel.OnLayoutChanged(LayoutChangedType.ReportLoad);
+        }
+
+        private void SelectRoot_pm()
+        {
+            ((ISelectionService)GetService(typeof(ISelectionService))).SetSelectedComponents(new object[] { _Root_pm });
         }
 
         #region IDesignerHost
