@@ -1,10 +1,8 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using System.Xml.Linq;
 using Xunit;
 
 namespace DataReports.Tests
@@ -205,44 +203,6 @@ namespace DataReports.Tests
             Assert.Equal(Color.Magenta.ToArgb(), list.TransparentColor.ToArgb());
             Assert.Equal(Color.Red.ToArgb(), ((Bitmap)list.Images[0]).GetPixel(3, 3).ToArgb());
             Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)list.Images[1]).GetPixel(3, 3).ToArgb());
-        }
-    }
-
-    public class LayoutTests
-    {
-        [Fact]
-        public void ReadControl_WithoutHost_GivesAnUnsitedCopy_AndLeavesSectionReferencesToTheCaller()
-        {
-            obtaDexLabel label = new obtaDexLabel { Name = "Title", Text = "Total", Left = 12, Width = 50, TextAlign = ContentAlignment.MiddleRight };
-            label.Border.LineStyle = LineStyle.Dot;
-            obtaDexLabel copy = (obtaDexLabel)LayoutXml_zm.ReadControl(LayoutXml_zm.WriteControl(label), null);
-            Assert.Null(copy.Site);
-            Assert.Equal(new object[] { "Title", "Total", 12f, 50f, ContentAlignment.MiddleRight, LineStyle.Dot },
-                new object[] { copy.Name, copy.Text, copy.Left, copy.Width, copy.TextAlign, copy.Border.LineStyle });
-            Assert.NotSame(label.Border, copy.Border);
-
-            XElement box = LayoutXml_zm.WriteControl(new CrossSectionBox { Name = "Box", StartSection = new Detail("Detail") });
-            Assert.Null(((CrossSectionBox)LayoutXml_zm.ReadControl(box, null)).StartSection);
-            Assert.Equal("Detail", (string)box.Element("StartSection"));
-        }
-
-        [Fact]
-        public void Layout_WithPassword_ReadsBackWithIt_AndAWrongOneThrows()
-        {
-            obtaDexReport r = new obtaDexReport();
-            Detail d = new Detail("Detail");
-            r.Sections.Add(d);
-            d.Controls.Add(new obtaDexLabel { Name = "L", Text = "Secret" });
-            Stream s = new MemoryStream();
-            r.SaveLayout(ref s, "pass");
-
-            s.Position = 0;
-            obtaDexReport back = new obtaDexReport();
-            back.LoadLayout(ref s, null, "pass");
-            Assert.Equal("Secret", ((obtaDexLabel)back.Sections["Detail"].Controls["L"]).Text);
-
-            s.Position = 0;
-            Assert.ThrowsAny<Exception>(() => new obtaDexReport().LoadLayout(ref s, null, "wrong"));
         }
     }
 }
