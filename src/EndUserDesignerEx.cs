@@ -305,7 +305,7 @@ namespace DataReports.Design
 			OpenFileDialog openDlg = new OpenFileDialog();
 			
 			// RestoreDirectory puts the process's current directory back after the dialog closes.
-			openDlg.Filter = "Report files (*.xml)|";
+			openDlg.Filter = "Report files (*.xml)|*.xml";
 			openDlg.FilterIndex = 0;
 			openDlg.RestoreDirectory = true;
 			
@@ -369,7 +369,7 @@ namespace DataReports.Design
 		private void SaveLayout_pm(string password_pm)
 		{
 			SaveFileDialog saveDlg = new SaveFileDialog();
-			saveDlg.Filter = "Report files (*.xml)|";
+			saveDlg.Filter = "Report files (*.xml)|*.xml";
 			saveDlg.FilterIndex = 0;
 			saveDlg.RestoreDirectory = true;
 			
