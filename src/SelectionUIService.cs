@@ -1154,7 +1154,9 @@ namespace DataReports.Design
                     objs_pm[i_pm] = sc_pm.Control;
                     i_pm++;
                 }
+                _DoOnSelect_pm = false;
                 UpdateSelService(objs_pm, SelectionTypes.Replace);
+                _DoOnSelect_pm = true;
             }
         }
 
