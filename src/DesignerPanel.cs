@@ -394,7 +394,7 @@ namespace DataReports.Design
             {
                 if (Report.ShowGrid != value)
                 {
-                    Report.ShowGrid = value;
+                    TypeDescriptor.GetProperties(Report)["ShowGrid"].SetValue(Report, value);
                 }
             }
         }
