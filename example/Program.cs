@@ -29,8 +29,8 @@ namespace Example
             SplitContainer right = new SplitContainer();
             right.Dock = DockStyle.Right;
             right.Width = 260;
-            right.SplitterDistance = 300;
             right.Orientation = Orientation.Horizontal;
+            right.SplitterDistance = 300;
             right.Panel1.Controls.Add(side);
             right.Panel2.Controls.Add(_Designer_pm.PropertyGrid);
             toolbox.Dock = DockStyle.Left;
