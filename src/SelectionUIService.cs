@@ -401,7 +401,7 @@ namespace DataReports.Design
         {
             if (_DesignSection_pm == null) return false;
 
-            _SizerButton_pm = HitTestSizer_pm(new Point(e.X, e.Y), true);
+            _SizerButton_pm = HitTestSizer_pm(new Point(e.X, e.Y), false);
             if (_SizerButton_pm != null)
             {
                 return true;
