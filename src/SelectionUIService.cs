@@ -791,8 +791,8 @@ namespace DataReports.Design
 
                 // 画出大小调整块
                 sc.DrawcSizerButton(g);
-                g.Clip = _orgClip_pm;
                 g.Transform = _orgMatrix_pm;
+                g.Clip = _orgClip_pm;
             }
         }
         /// <summary>
@@ -845,8 +845,8 @@ namespace DataReports.Design
                             g.TranslateTransform(_DesignSection_pm.TranslatePoint.X, (float)_DesignSection_pm.TranslatePoint.Y);
                             g.DrawRectangle(_redPen_pm, sc.ResizeRect);
                         }
-                        g.Clip = _orgClip_pm;
                         g.Transform = _orgMatrix_pm;
+                        g.Clip = _orgClip_pm;
                     }
                 }
                 g.Restore(_state_pm);
