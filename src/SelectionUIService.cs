@@ -401,7 +401,7 @@ namespace DataReports.Design
         {
             if (_DesignSection_pm == null) return false;
 
-            _SizerButton_pm = HitTestSizer_pm(new Point(e.X, e.Y), true);
+            _SizerButton_pm = HitTestSizer_pm(new Point(e.X, e.Y), false);
             if (_SizerButton_pm != null)
             {
                 return true;
@@ -791,8 +791,8 @@ namespace DataReports.Design
 
                 // 画出大小调整块
                 sc.DrawcSizerButton(g);
-                g.Clip = _orgClip_pm;
                 g.Transform = _orgMatrix_pm;
+                g.Clip = _orgClip_pm;
             }
         }
         /// <summary>
@@ -845,8 +845,8 @@ namespace DataReports.Design
                             g.TranslateTransform(_DesignSection_pm.TranslatePoint.X, (float)_DesignSection_pm.TranslatePoint.Y);
                             g.DrawRectangle(_redPen_pm, sc.ResizeRect);
                         }
-                        g.Clip = _orgClip_pm;
                         g.Transform = _orgMatrix_pm;
+                        g.Clip = _orgClip_pm;
                     }
                 }
                 g.Restore(_state_pm);
