@@ -7,48 +7,14 @@ using System.Windows.Forms.DataVisualization.Charting;
 namespace DataReports
 {
     /// <summary>The base of every report control: geometry in pixels within its section.</summary>
-    public abstract class obtaDexControl : Component
+    public abstract class obtaDexControl : obtaDexComponent_zm
     {
         #region Member Variables
         private static readonly Font _CaptionFont_pm = new Font("Arial", 8f);
-
-        private string _Name_pm;
         #endregion
 
         #region Properties
         public abstract ControlType Type { get; }
-
-        /// <summary>The site's name when sited (setting it renames the site), else the stored name.</summary>
-        public string Name
-        {
-            get { return Site != null ? Site.Name : _Name_pm; }
-            set
-            {
-                if (Site != null)
-                {
-                    Site.Name = value;
-                }
-                else
-                {
-                    _Name_pm = value;
-                }
-            }
-        }
-
-        /// <summary>Keeps the site's name when the control is unsited.</summary>
-        [Browsable(false)]
-        public override ISite Site
-        {
-            get { return base.Site; }
-            set
-            {
-                if (value == null && base.Site != null)
-                {
-                    _Name_pm = base.Site.Name;
-                }
-                base.Site = value;
-            }
-        }
 
         [Browsable(false)]
         public Section Parent { get; set; }

@@ -5,27 +5,10 @@ using System.Windows.Forms;
 
 namespace DataReports
 {
-    /// <summary>A band of the report holding controls.</summary>
-    public abstract class Section : Component
+    /// <summary>A report component with a name: the site's name when sited, else a stored one.</summary>
+    public abstract class obtaDexComponent_zm : Component
     {
-        #region Member Variables
         private string _Name_pm;
-        #endregion
-
-        #region Constructors
-        protected Section() : this(null)
-        {
-        }
-
-        protected Section(string name)
-        {
-            _Name_pm = name;
-            Controls = new obtaDexControlCollection(this);
-        }
-        #endregion
-
-        #region Properties
-        public abstract SectionType Type { get; }
 
         /// <summary>The site's name when sited (setting it renames the site), else the stored name.</summary>
         public string Name
@@ -44,7 +27,7 @@ namespace DataReports
             }
         }
 
-        /// <summary>Keeps the site's name when the section is unsited.</summary>
+        /// <summary>Keeps the site's name when the component is unsited.</summary>
         [Browsable(false)]
         public override ISite Site
         {
@@ -58,6 +41,25 @@ namespace DataReports
                 base.Site = value;
             }
         }
+    }
+
+    /// <summary>A band of the report holding controls.</summary>
+    public abstract class Section : obtaDexComponent_zm
+    {
+        #region Constructors
+        protected Section() : this(null)
+        {
+        }
+
+        protected Section(string name)
+        {
+            Name = name;
+            Controls = new obtaDexControlCollection(this);
+        }
+        #endregion
+
+        #region Properties
+        public abstract SectionType Type { get; }
 
         public float Height { get; set; }
 
