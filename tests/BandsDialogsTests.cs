@@ -28,26 +28,10 @@ namespace DataReports.Tests
             public DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon) { Text = text; return DialogResult.OK; }
         }
 
-        // The panel's own mouse handlers, as the user's presses reach them.
-        private static void Mouse(DesignerForm f, string handler, int x, int y, MouseButtons button = MouseButtons.Left)
-        {
-            typeof(DesignerPanel).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(f.Panel, new object[] { f.Panel, new MouseEventArgs(button, 1, x, y, 0) });
-            Application.DoEvents();
-        }
-
-        private static void Drag(DesignerForm f, int x, int y, int x2, int y2)
-        {
-            Mouse(f, "DesignerMouseDown_pm", x, y);
-            Mouse(f, "DesignerMouseMove_pm", x2, y2);
-            Mouse(f, "DesignerMouseUp_pm", x2, y2);
-        }
-
-        // Right-click at (x, y) and the context menu item the panel then shows, by its text.
+        // Right-click at (x, y) of the panel and the context menu item the panel then shows, by its text.
         private static MenuItem RightClick(DesignerForm f, int x, int y, string text)
         {
-            Mouse(f, "DesignerMouseDown_pm", x, y, MouseButtons.Right);
-            Mouse(f, "DesignerMouseUp_pm", x, y, MouseButtons.Right);
+            f.Click(null, x, y, MouseButtons.Right);
             return f.Panel.ContextMenu.MenuItems.Cast<MenuItem>().SelectMany(m => new[] { m }.Concat(m.MenuItems.Cast<MenuItem>())).First(m => m.Text == text);
         }
 
@@ -80,14 +64,6 @@ namespace DataReports.Tests
                 Assert.Equal(top, d.Top);
                 top = d.Bottom;
             }
-        }
-
-        private static obtaDexControl Draw(DesignerForm f, string tool, string section, int x, int y, int x2, int y2)
-        {
-            f.Toolbox.SelectedIndex = f.Toolbox.Items.Cast<System.Drawing.Design.ToolboxItem>().ToList().FindIndex(t => t.DisplayName == tool);
-            Point at = f.Band(section).TranslatePoint;
-            Drag(f, at.X + x, at.Y + y, at.X + x2, at.Y + y2);
-            return f.Designer.Report.Sections[section].Controls.Cast<obtaDexControl>().Last();
         }
 
         // What the band shows: its body image (controls, grid) or its side image (the ruler).
@@ -167,11 +143,11 @@ namespace DataReports.Tests
                 Section detail = f.Designer.Report.Sections["Detail"];
                 float height = detail.Height;
                 int y = f.Band("Detail").Bottom + 1;
-                Drag(f, 200, y, 200, y + 30);
+                f.Drag(null, 200, y, 200, y + 30);
                 Assert.Equal(height + 30, detail.Height);
                 Assert.Equal(f.Band("Detail").Bottom, f.Band("PageFooter").Top);
                 y = f.Band("PageFooter").Top + 5;
-                Drag(f, 10, y, 10, y - 50);
+                f.Drag(null, 10, y, 10, y - 50);
                 Assert.Equal(height - 20, detail.Height);
                 Assert.Equal(f.Band("Detail").Bottom, f.Band("PageFooter").Top);
             }
@@ -185,7 +161,7 @@ namespace DataReports.Tests
             {
                 obtaDexReport report = f.Designer.Report;
                 Set(report, "ShowGrid", false);
-                obtaDexShape shape = (obtaDexShape)Draw(f, "Shape", "Detail", 0, 0, 36, 36);
+                obtaDexShape shape = (obtaDexShape)f.Add("Shape", "Detail", 0, 0, 36, 36);
                 Set(shape, "BackColor", Color.Red);
                 Assert.Equal(Color.Red.ToArgb(), Body(f, "Detail").GetPixel(10, 10).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), Body(f, "Detail").GetPixel(60, 60).ToArgb());
@@ -228,10 +204,10 @@ namespace DataReports.Tests
             using (DesignerForm f = new DesignerForm(border: dialog))
             {
                 Set(f.Designer.Report, "ShowGrid", false);
-                obtaDexControl a = Draw(f, "Label", "Detail", 24, 24, 96, 48);
-                obtaDexControl b = Draw(f, "Label", "Detail", 24, 96, 96, 120);
+                obtaDexControl a = f.Add("Label", "Detail", 24, 24, 96, 48);
+                obtaDexControl b = f.Add("Label", "Detail", 24, 96, 96, 120);
                 int top = f.Band("Detail").BodyTop;
-                Drag(f, 300, top + 180, 30, top + 6);
+                f.Drag(null, 300, top + 180, 30, top + 6);
                 Assert.Equal(2, f.Designer.SelectedControlCount);
                 Click(RightClick(f, 50, top + 30, "Format Border"));
                 foreach (obtaDexControl c in new[] { a, b })
@@ -250,7 +226,7 @@ namespace DataReports.Tests
             CallerDialog dialog = new CallerDialog { Choose = d => d.RtfText = rtf };
             using (DesignerForm f = new DesignerForm(rtf: dialog))
             {
-                obtaDexRichText rich = (obtaDexRichText)Draw(f, "RichText", "Detail", 24, 24, 120, 72);
+                obtaDexRichText rich = (obtaDexRichText)f.Add("RichText", "Detail", 24, 24, 120, 72);
                 int top = f.Band("Detail").BodyTop;
                 Click(RightClick(f, 50, top + 30, "Edit RTF"));
                 Assert.Equal(rtf, rich.RTF);
@@ -276,7 +252,7 @@ namespace DataReports.Tests
                 Assert.Equal(new[] { "T3", "T4", "T2" }, band.MenuItems[0].MenuItems.Cast<MenuItem>().Select(m => m.Text));
                 Click(BandMenu(f, "Detail", "T2"));
                 Assert.Equal(5, f.Designer.Report.Sections.Count);
-                Draw(f, "Label", "Detail", 24, 24, 96, 48);
+                f.Add("Label", "Detail", 24, 24, 96, 48);
                 Menu control = RightClick(f, 50, f.Band("Detail").BodyTop + 30, "T1").Parent;
                 Assert.Equal(new[] { "T1", "-", "T8", "T9", "T10", "T11", "-", "T13", "T12", "-", "T6", "-", "T14" }, control.MenuItems.Cast<MenuItem>().Select(m => m.Text));
                 f.Designer.LoadLayout("/nonexistent/report.xml");

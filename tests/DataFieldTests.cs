@@ -5,7 +5,6 @@ using System.Data.Odbc;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using DataReports.Design;
@@ -159,18 +158,13 @@ namespace DataReports.Tests
                 // The payload the field tree's ItemDrag gives DoDragDrop for the node "name".
                 DataObject data = new DataObject("DataField." + f.Designer.DataFieldExplorer.Nodes[0].Nodes[0].Text);
                 DragEventArgs e = new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.All, DragDropEffects.None);
-                Raise(f.Panel, "OnDragOver", e);
+                f.Raise("OnDragOver", e);
                 Assert.Equal(DragDropEffects.All, e.Effect);
-                Raise(f.Panel, "OnDragDrop", e);
+                f.Raise("OnDragDrop", e);
                 Assert.Equal(before + 1, detail.Controls.Count);
                 obtaDexTextBox box = Assert.IsType<obtaDexTextBox>(detail.Controls[before]);
                 Assert.Equal("name", box.DataField);
             }
-        }
-
-        static void Raise(Control c, string method, DragEventArgs e)
-        {
-            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { e });
         }
     }
 }

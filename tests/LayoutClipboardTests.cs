@@ -4,7 +4,6 @@ using System.Data.Odbc;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using DataReports.Design;
@@ -24,24 +23,6 @@ namespace DataReports.Tests
                 Shown.Add(text);
                 return DialogResult.OK;
             }
-        }
-
-        /// <summary>Presses and releases a mouse button on the panel at (x, y), through the events the panel listens to.</summary>
-        private static void Click(DesignerForm f, Point p, MouseButtons button = MouseButtons.Left)
-        {
-            MouseEventArgs e = new MouseEventArgs(button, 1, p.X, p.Y, 0);
-            foreach (string m in new[] { "OnMouseDown", "OnMouseUp" })
-            {
-                typeof(Control).GetMethod(m, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f.Panel, new object[] { e });
-            }
-            Application.DoEvents();
-        }
-
-        /// <summary>A point inside the control c of the band.</summary>
-        private static Point On(DesignerForm f, string band, obtaDexControl c)
-        {
-            Point t = f.Band(band).TranslatePoint;
-            return new Point(t.X + (int)c.Left + 3, t.Y + (int)c.Top + 3);
         }
 
         /// <summary>Puts c, named name, in the report's container and in the section (as a layout load does).</summary>
@@ -178,7 +159,7 @@ namespace DataReports.Tests
                     s.Position = 0;
                     f.Designer.LoadLayout(s);
                     Application.DoEvents();
-                    Click(f, f.Band("PageHeader").TranslatePoint + new Size(10, 4)); // the box's top left corner
+                    f.Click("PageHeader", 10, 4); // the box's top left corner
                     Assert.Same(r.CrossSectionControls[0], f.Designer.GetSelection[0]);
                 }
             }
@@ -222,11 +203,11 @@ namespace DataReports.Tests
                 obtaDexShape shape = new obtaDexShape { Left = 12, Top = 6, Width = 60, Height = 30, Shape = ShapeStyle.Ellipse };
                 Add(f, "Detail", shape, "Oval");
                 Clipboard.Clear();
-                Click(f, On(f, "Detail", shape));
+                f.Click("Detail", (int)shape.Left + 3, (int)shape.Top + 3);
                 f.Designer.Execute(CommandType.Copy);
                 Assert.True(f.Designer.ClipBoardStatus);
 
-                Click(f, f.Band("PageFooter").TranslatePoint + new Size(200, 10));
+                f.Click("PageFooter", 200, 10);
                 f.Designer.Execute(CommandType.Paste);
                 obtaDexShape copy = (obtaDexShape)f.Designer.Report.Sections["PageFooter"].Controls.Cast<obtaDexControl>().Single();
                 Assert.NotEqual("Oval", copy.Name);
@@ -243,11 +224,11 @@ namespace DataReports.Tests
             {
                 obtaDexLabel label = new obtaDexLabel { Text = "Total", Left = 30, Top = 12, Width = 80, Height = 18 };
                 Add(f, "Detail", label, "Caption");
-                Click(f, On(f, "Detail", label), MouseButtons.Right);
+                f.Click("Detail", (int)label.Left + 3, (int)label.Top + 3, MouseButtons.Right);
                 Menu("Cut", f.Panel.ContextMenu).PerformClick();
                 Assert.Empty(f.Designer.Report.Sections["Detail"].Controls);
 
-                Click(f, f.Band("PageHeader").TranslatePoint + new Size(200, 10), MouseButtons.Right);
+                f.Click("PageHeader", 200, 10, MouseButtons.Right);
                 Menu("Paste", f.Panel.ContextMenu).PerformClick();
                 obtaDexLabel pasted = (obtaDexLabel)f.Designer.Report.Sections["PageHeader"].Controls.Cast<obtaDexControl>().Single();
                 Assert.Equal("Total", pasted.Text);

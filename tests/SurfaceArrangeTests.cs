@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Design;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using DataReports.Design;
 using Xunit;
@@ -15,74 +12,11 @@ using L = DataReports.Design.LayoutChangedType;
 namespace DataReports.Tests
 {
     /// <summary>
-    /// Moving, sizing and arranging controls. The mouse goes through the panel's own mouse events; keys are X key
-    /// events sent to the form, so Mono's keyboard sets Control.ModifierKeys and hands WM_KEYDOWN to the focused panel.
+    /// Moving, sizing and arranging controls. The mouse goes through the panel's own mouse events; keys go through
+    /// Mono's keyboard, so it sets Control.ModifierKeys and hands WM_KEYDOWN to the panel.
     /// </summary>
     public class SurfaceArrangeTests
     {
-        private const int Shift = 0xffe1, Ctrl = 0xffe3, Left = 0xff51, Right = 0xff53, Down = 0xff54;
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct XKeyEvent
-        {
-            public int type; public IntPtr serial; public int send_event; public IntPtr display, window, root, subwindow, time;
-            public int x, y, x_root, y_root; public uint state, keycode; public int same_screen;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 24)] public IntPtr[] pad;
-        }
-        [DllImport("libX11")] private static extern IntPtr XOpenDisplay(IntPtr name);
-        [DllImport("libX11")] private static extern int XCloseDisplay(IntPtr d);
-        [DllImport("libX11")] private static extern int XSync(IntPtr d, bool discard);
-        [DllImport("libX11")] private static extern byte XKeysymToKeycode(IntPtr d, IntPtr keysym);
-        [DllImport("libX11")] private static extern int XSendEvent(IntPtr d, IntPtr w, bool propagate, IntPtr mask, ref XKeyEvent e);
-
-        private static void Key(DesignerForm f, int keysym, bool down)
-        {
-            IntPtr d = XOpenDisplay(IntPtr.Zero);
-            XKeyEvent e = new XKeyEvent { type = down ? 2 : 3, display = d, window = f.Form.Handle, keycode = XKeysymToKeycode(d, (IntPtr)keysym), same_screen = 1 };
-            XSendEvent(d, f.Form.Handle, true, (IntPtr)(down ? 1 : 2), ref e);
-            XSync(d, false);
-            XCloseDisplay(d);
-            for (int i = 0; i < 10; i++, System.Threading.Thread.Sleep(5)) Application.DoEvents();
-        }
-
-        private static void Press(DesignerForm f, int key, params int[] modifiers)
-        {
-            foreach (int m in modifiers) Key(f, m, true);
-            Key(f, key, true);
-            Key(f, key, false);
-            foreach (int m in modifiers) Key(f, m, false);
-        }
-
-        private static void Mouse(DesignerForm f, string what, int x, int y, MouseButtons button = MouseButtons.Left)
-        {
-            Point p = f.Band("Detail").TranslatePoint;
-            typeof(Control).GetMethod("OnMouse" + what, BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(f.Panel, new object[] { new MouseEventArgs(button, 1, p.X + x, p.Y + y, 0) });
-        }
-
-        private static void Drag(DesignerForm f, int x1, int y1, int x2, int y2)
-        {
-            Mouse(f, "Down", x1, y1);
-            Mouse(f, "Move", (x1 + x2) / 2, (y1 + y2) / 2);
-            Mouse(f, "Move", x2, y2);
-            Mouse(f, "Up", x2, y2);
-        }
-
-        private static void Click(DesignerForm f, int x, int y, bool shift = false, MouseButtons button = MouseButtons.Left)
-        {
-            if (shift) Key(f, Shift, true);
-            Mouse(f, "Down", x, y, button);
-            Mouse(f, "Up", x, y, button);
-            if (shift) Key(f, Shift, false);
-        }
-
-        private static obtaDexControl Add(DesignerForm f, string tool, int x1, int y1, int x2, int y2)
-        {
-            f.Toolbox.SelectedItem = f.Toolbox.Items.Cast<ToolboxItem>().First(t => t.DisplayName == tool);
-            Drag(f, x1, y1, x2, y2);
-            return (obtaDexControl)f.Designer.GetSelection[0];
-        }
-
         private static List<L> Watch(DesignerForm f)
         {
             List<L> changes = new List<L>();
@@ -95,8 +29,7 @@ namespace DataReports.Tests
             using (Bitmap bmp = new Bitmap(f.Panel.Width, f.Panel.Height))
             using (Graphics g = Graphics.FromImage(bmp))
             {
-                typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(f.Panel, new object[] { new PaintEventArgs(g, new Rectangle(Point.Empty, bmp.Size)) });
+                f.Raise("OnPaint", new PaintEventArgs(g, new Rectangle(Point.Empty, bmp.Size)));
                 r.Offset(f.Band("Detail").TranslatePoint);
                 int n = 0;
                 for (int x = r.Left; x < r.Right; x++)
@@ -123,10 +56,11 @@ namespace DataReports.Tests
         /// <summary>Three labels stepping down to the right; a clicked, c and then b Shift+clicked, so b is primary.</summary>
         private static obtaDexControl[] Three(DesignerForm f)
         {
-            obtaDexControl[] l = { Add(f, "Label", 12, 12, 48, 30), Add(f, "Label", 84, 42, 132, 66), Add(f, "Label", 180, 90, 240, 120) };
-            Click(f, 20, 20);
-            Click(f, 190, 100, true);
-            Click(f, 90, 50, true);
+            obtaDexControl[] l = { f.Add("Label", "Detail", 12, 12, 48, 30), f.Add("Label", "Detail", 84, 42, 132, 66),
+                f.Add("Label", "Detail", 180, 90, 240, 120) };
+            f.Click("Detail", 20, 20);
+            f.Click("Detail", 190, 100, modifiers: Keys.Shift);
+            f.Click("Detail", 90, 50, modifiers: Keys.Shift);
             return l;
         }
 
@@ -148,11 +82,11 @@ namespace DataReports.Tests
             using (DesignerForm f = new DesignerForm())
             {
                 List<L> changes = Watch(f);
-                obtaDexControl c = Add(f, "Label", 60, 42, 132, 72);
+                obtaDexControl c = f.Add("Label", "Detail", 60, 42, 132, 72);
                 // The drag ends over the control's own bottom handle; it must not lose the way so far.
-                Drag(f, 90, 50, 98, 75);
+                f.Drag("Detail", 90, 50, 98, 75);
                 Assert.Equal(R(66, 66, 72, 30), c.Bounds);
-                Drag(f, 90, 80, 1, 1);
+                f.Drag("Detail", 90, 80, 1, 1);
                 Assert.Equal(R(0, 0, 72, 30), c.Bounds);
 
                 // Each of the eight handles dragged 13 pixels right and down moves its edges by 12.
@@ -163,13 +97,13 @@ namespace DataReports.Tests
                 for (int i = 0; i < 8; i++)
                 {
                     Put(c, R(60, 42, 72, 30));
-                    Drag(f, handle[i].X, handle[i].Y, handle[i].X + 13, handle[i].Y + 13);
+                    f.Drag("Detail", handle[i].X, handle[i].Y, handle[i].X + 13, handle[i].Y + 13);
                     Assert.Equal(sized[i], c.Bounds);
                 }
 
-                obtaDexLine line = (obtaDexLine)Add(f, "Line", 180, 12, 240, 42);
-                Drag(f, 180, 12, 190, 32);
-                Drag(f, 240, 42, 253, 43);
+                obtaDexLine line = (obtaDexLine)f.Add("Line", "Detail", 180, 12, 240, 42);
+                f.Drag("Detail", 180, 12, 190, 32);
+                f.Drag("Detail", 240, 42, 253, 43);
                 Assert.Equal(new[] { 186f, 30f, 252f, 42f }, new[] { line.X1, line.Y1, line.X2, line.Y2 });
                 Assert.Equal(new[] { L.ControlAdd, L.ControlMove, L.ControlMove, L.ControlSize }, changes.Take(4).ToArray());
             }
@@ -180,22 +114,22 @@ namespace DataReports.Tests
         {
             using (DesignerForm f = new DesignerForm())
             {
-                obtaDexControl c = Add(f, "Label", 60, 42, 132, 72);
-                Click(f, 70, 50);
-                Press(f, Right);
-                Press(f, Down);
+                obtaDexControl c = f.Add("Label", "Detail", 60, 42, 132, 72);
+                f.Click("Detail", 70, 50);
+                f.Press(Keys.Right);
+                f.Press(Keys.Down);
                 Assert.Equal(R(61, 43, 72, 30), c.Bounds);
-                Press(f, Right, Ctrl);
-                Press(f, Down, Ctrl);
+                f.Press(Keys.Right | Keys.Control);
+                f.Press(Keys.Down | Keys.Control);
                 Assert.Equal(R(66, 48, 72, 30), c.Bounds);
-                Press(f, Right, Shift);
-                Press(f, Down, Shift);
+                f.Press(Keys.Right | Keys.Shift);
+                f.Press(Keys.Down | Keys.Shift);
                 Assert.Equal(R(66, 48, 73, 31), c.Bounds);
-                Press(f, Right, Ctrl, Shift);
-                Press(f, Down, Ctrl, Shift);
+                f.Press(Keys.Right | Keys.Control | Keys.Shift);
+                f.Press(Keys.Down | Keys.Control | Keys.Shift);
                 Assert.Equal(R(66, 48, 78, 36), c.Bounds);
-                Press(f, Left, Ctrl, Shift);
-                Press(f, Left, Ctrl);
+                f.Press(Keys.Left | Keys.Control | Keys.Shift);
+                f.Press(Keys.Left | Keys.Control);
                 Assert.Equal(R(60, 48, 72, 36), c.Bounds);
             }
         }
@@ -278,7 +212,7 @@ namespace DataReports.Tests
                 f.Designer.Execute(C.SendToBack);
                 Assert.Equal("102", order());
 
-                Click(f, 190, 100, button: MouseButtons.Right);
+                f.Click("Detail", 190, 100, MouseButtons.Right);
                 Menu.MenuItemCollection menu = f.Panel.ContextMenu.MenuItems;
                 menu[8].PerformClick(); // Send to Back
                 Assert.Equal("210", order());
@@ -286,11 +220,11 @@ namespace DataReports.Tests
                 Assert.Equal("102", order());
                 Assert.Equal(Enumerable.Repeat(L.ControlZOrder, 4), changes);
 
-                Click(f, 300, 150);
-                Click(f, 20, 20, button: MouseButtons.Right);
+                f.Click("Detail", 300, 150);
+                f.Click("Detail", 20, 20, MouseButtons.Right);
                 menu[5].PerformClick(); // Delete
-                Click(f, 300, 150);
-                Click(f, 90, 50);
+                f.Click("Detail", 300, 150);
+                f.Click("Detail", 90, 50);
                 f.Designer.Execute(C.Delete);
                 Assert.Same(l[2], Assert.Single(f.Designer.Report.Sections["Detail"].Controls));
                 Assert.Equal(new[] { L.ControlDelete, L.ControlMove, L.ControlDelete }, changes.Skip(4).ToArray());
@@ -303,8 +237,8 @@ namespace DataReports.Tests
             using (DesignerForm f = new DesignerForm())
             {
                 obtaDexControl[] l = Three(f);
-                Click(f, 300, 150);
-                Click(f, 90, 50);
+                f.Click("Detail", 300, 150);
+                f.Click("Detail", 90, 50);
                 List<L> changes = Watch(f);
                 Assert.Equal(1, f.Designer.SelectedControlCount);
                 Dictionary<C, RectangleF[]> r = Run(f, l, Enum.GetValues(typeof(C)).Cast<C>()
@@ -323,15 +257,15 @@ namespace DataReports.Tests
                 List<L> changes = Watch(f);
                 int selectionChanged = 0;
                 f.Designer.SelectionChanged += delegate { selectionChanged++; };
-                obtaDexLabel a = (obtaDexLabel)Add(f, "Label", 12, 12, 60, 30);
-                obtaDexTextBox b = (obtaDexTextBox)Add(f, "TextBox", 84, 42, 132, 66);
+                obtaDexLabel a = (obtaDexLabel)f.Add("Label", "Detail", 12, 12, 60, 30);
+                obtaDexTextBox b = (obtaDexTextBox)f.Add("TextBox", "Detail", 84, 42, 132, 66);
                 Func<FontStyle[]> styles = () => new[] { a.TextFont.Style, b.TextFont.Style };
                 f.Designer.SetSelectionFontStyle(FontStyle.Bold);
                 Assert.Equal(new[] { FontStyle.Regular, FontStyle.Bold }, styles());
 
                 selectionChanged = 0;
-                Click(f, 20, 20);
-                Click(f, 90, 50, true);
+                f.Click("Detail", 20, 20);
+                f.Click("Detail", 90, 50, modifiers: Keys.Shift);
                 Assert.True(selectionChanged >= 2);
                 Assert.Equal(2, f.Designer.SelectedControlCount);
                 Assert.Equal(new object[] { b, a }, f.Designer.GetSelection);
