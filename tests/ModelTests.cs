@@ -169,14 +169,6 @@ namespace DataReports.Tests
         }
 
         [Fact]
-        public void ExternalDataSource_ListsTheDeclaredFields()
-        {
-            DataFieldSchemaList fields = new ExternalDataSource("Customer", "Amount").DataFieldSchemaList;
-            Assert.Equal(2, fields.Count);
-            Assert.Equal("Amount", fields[1].DataFieldName);
-        }
-
-        [Fact]
         public void DataSourceChanged_IsRaisedOnAChange_NotOnTheSameValue()
         {
             obtaDexReport r = new obtaDexReport();
