@@ -30,20 +30,6 @@ namespace DataReports
         public PageOrientation Orientation { get; set; } = PageOrientation.Portrait;
 
         public Margins Margins { get; set; } = new Margins();
-
-        /// <summary>A deep copy (the margins are copied too).</summary>
-        public PageSettings Clone()
-        {
-            PageSettings p = (PageSettings)MemberwiseClone();
-            if (Margins != null)
-            {
-                p.Margins = new Margins
-                {
-                    Left = Margins.Left, Right = Margins.Right, Top = Margins.Top, Bottom = Margins.Bottom
-                };
-            }
-            return p;
-        }
     }
 
     /// <summary>The frame drawn around a control.</summary>
@@ -56,10 +42,5 @@ namespace DataReports
         public Color LineColor { get; set; } = Color.Black;
 
         public float LineWeight { get; set; } = 1f;
-
-        public Border Clone()
-        {
-            return (Border)MemberwiseClone();
-        }
     }
 }
