@@ -92,8 +92,6 @@ namespace DataReports
 
     public class ReportHeader : Section
     {
-        public ReportHeader() { }
-        public ReportHeader(string name) : base(name) { }
         public override SectionType Type { get { return SectionType.ReportHeader; } }
     }
 
@@ -123,8 +121,6 @@ namespace DataReports
 
     public class GroupFooter : Section
     {
-        public GroupFooter() { }
-        public GroupFooter(string name) : base(name) { }
         public override SectionType Type { get { return SectionType.GroupFooter; } }
     }
 
@@ -137,8 +133,6 @@ namespace DataReports
 
     public class ReportFooter : Section
     {
-        public ReportFooter() { }
-        public ReportFooter(string name) : base(name) { }
         public override SectionType Type { get { return SectionType.ReportFooter; } }
     }
 }
