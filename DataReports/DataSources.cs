@@ -48,19 +48,12 @@ namespace DataReports
     /// </summary>
     public class XmlDataSource
     {
-        public XmlDataSource(string fileName, string recordXPath) : this(Load_pm(fileName), recordXPath)
-        {
-        }
-
         public XmlDataSource(XmlDocument document, string recordXPath)
         {
-            Document = document;
-            RecordXPath = recordXPath;
             HashSet<string> seen_pm = new HashSet<string>();
             foreach (XmlNode record in document.SelectNodes(recordXPath))
             {
-                IEnumerable<XmlNode> attributes = record.Attributes == null ? Enumerable.Empty<XmlNode>() : record.Attributes.Cast<XmlNode>();
-                foreach (XmlNode n in attributes.Concat(record.ChildNodes.Cast<XmlNode>().Where(c => c.NodeType == XmlNodeType.Element)))
+                foreach (XmlNode n in record.Attributes.Cast<XmlNode>().Concat(record.ChildNodes.Cast<XmlNode>().Where(c => c.NodeType == XmlNodeType.Element)))
                 {
                     if (seen_pm.Add(n.Name))
                     {
@@ -70,18 +63,7 @@ namespace DataReports
             }
         }
 
-        public XmlDocument Document { get; }
-
-        public string RecordXPath { get; }
-
         public DataFieldSchemaList DataFieldSchemaList { get; } = new DataFieldSchemaList();
-
-        private static XmlDocument Load_pm(string fileName)
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.Load(fileName);
-            return doc;
-        }
     }
 
     /// <summary>Data the caller supplies at run time; it declares the names of its fields.</summary>
