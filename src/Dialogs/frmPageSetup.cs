@@ -33,7 +33,6 @@ namespace DataReports.Design
                 _PaperKind_pm.Items.Add(kind_pm);
             }
             _PaperKind_pm.SetBounds(70, 12, 280, 21);
-            _PaperKind_pm.SelectionChangeCommitted += new EventHandler(OnPaperKindChanged_pm);
 
             DialogLayout_zm.AddLabel(this, "Width:", 10, 42);
             _PaperWidth_pm = NewInches_pm(70, 42);
@@ -123,30 +122,6 @@ namespace DataReports.Design
         private static void SetInches_pm(NumericUpDown box_pm, float inches_pm)
         {
             box_pm.Value = Math.Min(box_pm.Maximum, Math.Max(box_pm.Minimum, (decimal)inches_pm));
-        }
-        #endregion
-
-        #region Event Handlers
-        /// <summary>A paper kind picked by the user brings its size in inches, for the common kinds.</summary>
-        private void OnPaperKindChanged_pm(object sender_pm, EventArgs e)
-        {
-            switch ((PaperKind)_PaperKind_pm.SelectedItem)
-            {
-                case PaperKind.Letter: SetSize_pm(8.5f, 11f); break;
-                case PaperKind.Legal: SetSize_pm(8.5f, 14f); break;
-                case PaperKind.Executive: SetSize_pm(7.25f, 10.5f); break;
-                case PaperKind.Tabloid: SetSize_pm(11f, 17f); break;
-                case PaperKind.A3: SetSize_pm(11.69f, 16.54f); break;
-                case PaperKind.A4: SetSize_pm(8.27f, 11.69f); break;
-                case PaperKind.A5: SetSize_pm(5.83f, 8.27f); break;
-                case PaperKind.B5: SetSize_pm(7.17f, 10.12f); break;
-            }
-        }
-
-        private void SetSize_pm(float width_pm, float height_pm)
-        {
-            SetInches_pm(_PaperWidth_pm, width_pm);
-            SetInches_pm(_PaperHeight_pm, height_pm);
         }
         #endregion
     }
