@@ -54,11 +54,11 @@ namespace DataReports.Design
 
             Controls.AddRange(new Control[] { _LineStyle_pm, _LineColor_pm, _LineWeight_pm, _Preview_pm });
 
-            Border = null;
+            Border = new Border();
         }
 
         #region IFormatBorderDialog
-        /// <summary>Get: a new Border made from the controls. Set: loads the controls (null gives the defaults).</summary>
+        /// <summary>Get: a new Border made from the controls. Set: loads the controls.</summary>
         public Border Border
         {
             get
@@ -71,10 +71,9 @@ namespace DataReports.Design
             }
             set
             {
-                Border border_pm = value == null ? new Border() : value;
-                _LineStyle_pm.SelectedItem = border_pm.LineStyle;
-                _LineColor_pm.BackColor = border_pm.LineColor;
-                _LineWeight_pm.Value = Math.Min(_LineWeight_pm.Maximum, Math.Max(_LineWeight_pm.Minimum, (decimal)border_pm.LineWeight));
+                _LineStyle_pm.SelectedItem = value.LineStyle;
+                _LineColor_pm.BackColor = value.LineColor;
+                _LineWeight_pm.Value = Math.Min(_LineWeight_pm.Maximum, Math.Max(_LineWeight_pm.Minimum, (decimal)value.LineWeight));
                 _Preview_pm.Invalidate();
             }
         }

@@ -78,7 +78,6 @@ namespace DataReports.Design
                 page_pm.PaperWidth = (float)_PaperWidth_pm.Value;
                 page_pm.PaperHeight = (float)_PaperHeight_pm.Value;
                 page_pm.Orientation = _Landscape_pm.Checked ? PageOrientation.Landscape : PageOrientation.Portrait;
-                page_pm.Margins = new Margins();
                 page_pm.Margins.Left = (float)_Left_pm.Value;
                 page_pm.Margins.Right = (float)_Right_pm.Value;
                 page_pm.Margins.Top = (float)_Top_pm.Value;
@@ -87,17 +86,15 @@ namespace DataReports.Design
             }
             set
             {
-                PageSettings page_pm = value == null ? new PageSettings() : value;
-                Margins margins_pm = page_pm.Margins == null ? new Margins() : page_pm.Margins;
-                _PaperKind_pm.SelectedItem = page_pm.PaperKind;
-                SetInches_pm(_PaperWidth_pm, page_pm.PaperWidth);
-                SetInches_pm(_PaperHeight_pm, page_pm.PaperHeight);
-                _Portrait_pm.Checked = page_pm.Orientation == PageOrientation.Portrait;
-                _Landscape_pm.Checked = page_pm.Orientation == PageOrientation.Landscape;
-                SetInches_pm(_Left_pm, margins_pm.Left);
-                SetInches_pm(_Right_pm, margins_pm.Right);
-                SetInches_pm(_Top_pm, margins_pm.Top);
-                SetInches_pm(_Bottom_pm, margins_pm.Bottom);
+                _PaperKind_pm.SelectedItem = value.PaperKind;
+                SetInches_pm(_PaperWidth_pm, value.PaperWidth);
+                SetInches_pm(_PaperHeight_pm, value.PaperHeight);
+                _Portrait_pm.Checked = value.Orientation == PageOrientation.Portrait;
+                _Landscape_pm.Checked = value.Orientation == PageOrientation.Landscape;
+                SetInches_pm(_Left_pm, value.Margins.Left);
+                SetInches_pm(_Right_pm, value.Margins.Right);
+                SetInches_pm(_Top_pm, value.Margins.Top);
+                SetInches_pm(_Bottom_pm, value.Margins.Bottom);
             }
         }
 
