@@ -1,25 +1,22 @@
 using System;
-using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
 using DataReports;
 
 namespace DataReports.Design
 {
-    /// <summary>The built-in Format Border dialog: line style, colour and weight, with a preview.</summary>
+    /// <summary>The built-in Format Border dialog: line style, colour and weight.</summary>
     public class frmFormatBorder : Form, IFormatBorderDialog
     {
         #region Member Variables
         private ComboBox _LineStyle_pm;
         private Button _LineColor_pm;
         private NumericUpDown _LineWeight_pm;
-        private Panel _Preview_pm;
         #endregion
 
         public frmFormatBorder()
         {
-            DialogLayout_zm.Setup(this, "Format Border", 330, 190);
+            DialogLayout_zm.Setup(this, "Format Border", 260, 140);
 
             DialogLayout_zm.AddLabel(this, "Style:", 10, 12);
             _LineStyle_pm = new ComboBox();
@@ -29,7 +26,6 @@ namespace DataReports.Design
                 _LineStyle_pm.Items.Add(style_pm);
             }
             _LineStyle_pm.SetBounds(70, 12, 110, 21);
-            _LineStyle_pm.SelectedIndexChanged += new EventHandler(OnChanged_pm);
 
             DialogLayout_zm.AddLabel(this, "Colour:", 10, 42);
             _LineColor_pm = new Button();
@@ -44,15 +40,8 @@ namespace DataReports.Design
             _LineWeight_pm.Minimum = 0.25m;
             _LineWeight_pm.Maximum = 20m;
             _LineWeight_pm.SetBounds(70, 72, 110, 21);
-            _LineWeight_pm.ValueChanged += new EventHandler(OnChanged_pm);
 
-            _Preview_pm = new Panel();
-            _Preview_pm.BackColor = Color.White;
-            _Preview_pm.BorderStyle = BorderStyle.Fixed3D;
-            _Preview_pm.SetBounds(195, 12, 125, 105);
-            _Preview_pm.Paint += new PaintEventHandler(OnPreviewPaint_pm);
-
-            Controls.AddRange(new Control[] { _LineStyle_pm, _LineColor_pm, _LineWeight_pm, _Preview_pm });
+            Controls.AddRange(new Control[] { _LineStyle_pm, _LineColor_pm, _LineWeight_pm });
 
             Border = new Border();
         }
@@ -74,7 +63,6 @@ namespace DataReports.Design
                 _LineStyle_pm.SelectedItem = value.LineStyle;
                 _LineColor_pm.BackColor = value.LineColor;
                 _LineWeight_pm.Value = Math.Min(_LineWeight_pm.Maximum, Math.Max(_LineWeight_pm.Minimum, (decimal)value.LineWeight));
-                _Preview_pm.Invalidate();
             }
         }
 
@@ -85,11 +73,6 @@ namespace DataReports.Design
         #endregion
 
         #region Event Handlers
-        private void OnChanged_pm(object sender_pm, EventArgs e)
-        {
-            _Preview_pm.Invalidate();
-        }
-
         private void OnColorClick_pm(object sender_pm, EventArgs e)
         {
             using (ColorDialog dlg_pm = new ColorDialog())
@@ -98,28 +81,7 @@ namespace DataReports.Design
                 if (dlg_pm.ShowDialog(this) == DialogResult.OK)
                 {
                     _LineColor_pm.BackColor = dlg_pm.Color;
-                    _Preview_pm.Invalidate();
                 }
-            }
-        }
-
-        private void OnPreviewPaint_pm(object sender_pm, PaintEventArgs e)
-        {
-            if (_LineStyle_pm.SelectedItem == null || (LineStyle)_LineStyle_pm.SelectedItem == LineStyle.Transparent)
-            {
-                return;
-            }
-
-            using (Pen pen_pm = new Pen(_LineColor_pm.BackColor, (float)_LineWeight_pm.Value))
-            {
-                switch ((LineStyle)_LineStyle_pm.SelectedItem)
-                {
-                    case LineStyle.Dash: pen_pm.DashStyle = DashStyle.Dash; break;
-                    case LineStyle.Dot: pen_pm.DashStyle = DashStyle.Dot; break;
-                    case LineStyle.DashDot: pen_pm.DashStyle = DashStyle.DashDot; break;
-                    case LineStyle.DashDotDot: pen_pm.DashStyle = DashStyle.DashDotDot; break;
-                }
-                e.Graphics.DrawRectangle(pen_pm, 15, 15, _Preview_pm.ClientSize.Width - 30, _Preview_pm.ClientSize.Height - 30);
             }
         }
         #endregion
