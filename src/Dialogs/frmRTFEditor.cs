@@ -9,9 +9,6 @@ namespace DataReports.Design
     {
         #region Member Variables
         private ToolBar _ToolBar_pm;
-        private ToolBarButton _Bold_pm;
-        private ToolBarButton _Italic_pm;
-        private ToolBarButton _Underline_pm;
         private RichTextBox _RichText_pm;
         private string _Rtf_pm;
         #endregion
@@ -22,21 +19,19 @@ namespace DataReports.Design
             // Enter belongs to the text, not to the OK button.
             AcceptButton = null;
 
-            _Bold_pm = NewButton_pm("B", "Bold", 11, FontStyle.Bold);
-            _Italic_pm = NewButton_pm("I", "Italic", 12, FontStyle.Italic);
-            _Underline_pm = NewButton_pm("U", "Underline", 13, FontStyle.Underline);
-
             _ToolBar_pm = new ToolBar();
             _ToolBar_pm.Appearance = ToolBarAppearance.Flat;
             _ToolBar_pm.TextAlign = ToolBarTextAlign.Right;
-            _ToolBar_pm.Buttons.AddRange(new ToolBarButton[] { _Bold_pm, _Italic_pm, _Underline_pm });
+            _ToolBar_pm.Buttons.AddRange(new ToolBarButton[] {
+                NewButton_pm("B", "Bold", 11, FontStyle.Bold),
+                NewButton_pm("I", "Italic", 12, FontStyle.Italic),
+                NewButton_pm("U", "Underline", 13, FontStyle.Underline) });
             _ToolBar_pm.ButtonClick += new ToolBarButtonClickEventHandler(OnButtonClick_pm);
 
             _RichText_pm = new RichTextBox();
             _RichText_pm.SetBounds(10, 40, 480, 275);
             _RichText_pm.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             _RichText_pm.HideSelection = false;
-            _RichText_pm.SelectionChanged += new EventHandler(OnSelectionChanged_pm);
 
             Controls.AddRange(new Control[] { _RichText_pm, _ToolBar_pm });
             Load += new EventHandler(OnLoad_pm);
@@ -76,7 +71,6 @@ namespace DataReports.Design
         private ToolBarButton NewButton_pm(string text_pm, string toolTip_pm, int imageIndex_pm, FontStyle style_pm)
         {
             ToolBarButton button_pm = new ToolBarButton(text_pm);
-            button_pm.Style = ToolBarButtonStyle.ToggleButton;
             button_pm.ToolTipText = toolTip_pm;
             button_pm.ImageIndex = imageIndex_pm;
             button_pm.Tag = style_pm;
@@ -94,20 +88,8 @@ namespace DataReports.Design
         private void OnButtonClick_pm(object sender_pm, ToolBarButtonClickEventArgs e)
         {
             Font font_pm = _RichText_pm.SelectionFont == null ? _RichText_pm.Font : _RichText_pm.SelectionFont;
-            FontStyle style_pm = (FontStyle)e.Button.Tag;
-            bool on_pm = (font_pm.Style & style_pm) == 0;
-            _RichText_pm.SelectionFont = new Font(font_pm, on_pm ? font_pm.Style | style_pm : font_pm.Style & ~style_pm);
-            e.Button.Pushed = on_pm;
+            _RichText_pm.SelectionFont = new Font(font_pm, font_pm.Style ^ (FontStyle)e.Button.Tag);
             _RichText_pm.Focus();
-        }
-
-        private void OnSelectionChanged_pm(object sender_pm, EventArgs e)
-        {
-            Font font_pm = _RichText_pm.SelectionFont;
-            FontStyle style_pm = font_pm == null ? FontStyle.Regular : font_pm.Style;
-            _Bold_pm.Pushed = (style_pm & FontStyle.Bold) != 0;
-            _Italic_pm.Pushed = (style_pm & FontStyle.Italic) != 0;
-            _Underline_pm.Pushed = (style_pm & FontStyle.Underline) != 0;
         }
         #endregion
     }
