@@ -16,7 +16,7 @@ namespace DataReports.Design
         public string GetResText(string key, string defaultText)
         {
             string text_pm;
-            return key != null && _Texts_pm.TryGetValue(key, out text_pm) ? text_pm : defaultText;
+            return _Texts_pm.TryGetValue(key, out text_pm) ? text_pm : defaultText;
         }
     }
 }
