@@ -4,13 +4,39 @@ using System.Linq;
 
 namespace DataReports
 {
+    /// <summary>The list the report's collections share: its items in order, their count and enumeration.</summary>
+    public abstract class obtaDexList_zm<T> : IEnumerable<T> where T : obtaDexComponent_zm
+    {
+        internal readonly List<T> _List_pm = new List<T>();
+
+        public int Count
+        {
+            get { return _List_pm.Count; }
+        }
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            return _List_pm.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        /// <summary>The index of the item of that name (ignoring case), or -1.</summary>
+        internal int IndexOfName_zm(string name)
+        {
+            return _List_pm.FindIndex(x => string.Compare(x.Name, name, true) == 0);
+        }
+    }
+
     /// <summary>
     /// The sections of a report, in report order. Without an owner it is a plain list (the designer's
     /// scratch lists). The int indexer gives null outside the list.
     /// </summary>
-    public class SectionCollection : IEnumerable<Section>
+    public class SectionCollection : obtaDexList_zm<Section>
     {
-        private readonly List<Section> _List_pm = new List<Section>();
         private readonly obtaDexReport _Owner_pm;
 
         public SectionCollection()
@@ -22,11 +48,6 @@ namespace DataReports
             _Owner_pm = owner;
         }
 
-        public int Count
-        {
-            get { return _List_pm.Count; }
-        }
-
         public Section this[int index]
         {
             get { return index >= 0 && index < _List_pm.Count ? _List_pm[index] : null; }
@@ -36,7 +57,7 @@ namespace DataReports
         /// <summary>The section of that name (ignoring case), or null.</summary>
         public Section this[string name]
         {
-            get { return _List_pm.FirstOrDefault(s => string.Compare(s.Name, name, true) == 0); }
+            get { return this[IndexOfName_zm(name)]; }
         }
 
         public void Add(Section s)
@@ -80,16 +101,6 @@ namespace DataReports
         {
             return _List_pm.Find(s => s.Type == type);
         }
-
-        public IEnumerator<Section> GetEnumerator()
-        {
-            return _List_pm.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
     }
 
     /// <summary>
@@ -97,9 +108,8 @@ namespace DataReports
     /// Parent (if none) and every change keeps each control's Index equal to its position. Without an
     /// owner it is a plain list (the designer's scratch list).
     /// </summary>
-    public class obtaDexControlCollection : IEnumerable<obtaDexControl>
+    public class obtaDexControlCollection : obtaDexList_zm<obtaDexControl>
     {
-        private readonly List<obtaDexControl> _List_pm = new List<obtaDexControl>();
         private readonly Section _Owner_pm;
 
         public obtaDexControlCollection()
@@ -109,11 +119,6 @@ namespace DataReports
         internal obtaDexControlCollection(Section owner)
         {
             _Owner_pm = owner;
-        }
-
-        public int Count
-        {
-            get { return _List_pm.Count; }
         }
 
         public obtaDexControl this[int index]
@@ -165,7 +170,7 @@ namespace DataReports
         /// <summary>The index of the control of that name (ignoring case), or -1.</summary>
         public int IndexOf(string name)
         {
-            return _List_pm.FindIndex(c => string.Compare(c.Name, name, true) == 0);
+            return IndexOfName_zm(name);
         }
 
         /// <summary>Reorders the controls by their Index (stable for equal ones).</summary>
@@ -175,16 +180,6 @@ namespace DataReports
             _List_pm.Clear();
             _List_pm.AddRange(sorted_pm);
             Renumber_pm();
-        }
-
-        public IEnumerator<obtaDexControl> GetEnumerator()
-        {
-            return _List_pm.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
 
         private void Renumber_pm()
@@ -200,15 +195,8 @@ namespace DataReports
     }
 
     /// <summary>The report's controls that span sections.</summary>
-    public class CrossSectionControlCollection : IEnumerable<CrossSectionControl>
+    public class CrossSectionControlCollection : obtaDexList_zm<CrossSectionControl>
     {
-        private readonly List<CrossSectionControl> _List_pm = new List<CrossSectionControl>();
-
-        public int Count
-        {
-            get { return _List_pm.Count; }
-        }
-
         public CrossSectionControl this[int index]
         {
             get { return _List_pm[index]; }
@@ -227,16 +215,6 @@ namespace DataReports
         internal void Clear()
         {
             _List_pm.Clear();
-        }
-
-        public IEnumerator<CrossSectionControl> GetEnumerator()
-        {
-            return _List_pm.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 }
