@@ -74,9 +74,7 @@ namespace DataReports
                 r.Sections.Add(s);
                 foreach (XElement ce in se.Elements("Control"))
                 {
-                    obtaDexControl c = ReadControl_pm(ce, host, r.Sections);
-                    c.Parent = s;
-                    s.Controls.Add(c);
+                    s.Controls.Add(ReadControl_pm(ce, host, r.Sections));
                 }
             }
             foreach (XElement ce in root.Elements("Control"))

@@ -78,7 +78,7 @@ namespace DataReports
         public void OnPaint_zm(object sender, PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            foreach (obtaDexControl c in Controls.OrderBy(x => x.Index).ToList())
+            foreach (obtaDexControl c in Controls.OrderBy(x => x.Index))
             {
                 c.Draw_zm(g);
                 Border b = c.Border;
