@@ -10,7 +10,7 @@ namespace DataReports
     public abstract class obtaDexControl : obtaDexComponent_zm
     {
         #region Member Variables
-        private static readonly Font _CaptionFont_pm = new Font("Arial", 8f);
+        internal static readonly Font _CaptionFont_pm = new Font("Arial", 8f);
         #endregion
 
         #region Properties
@@ -130,10 +130,10 @@ namespace DataReports
 
         public Color BackColor { get; set; } = Color.Transparent;
 
-        /// <summary>The text shown in the designer.</summary>
+        /// <summary>The text shown in the designer: the DataField, else the Text (else the Name).</summary>
         internal virtual string DisplayText_zm
         {
-            get { return FirstText_zm(Text); }
+            get { return FirstText_zm(DataField, Text); }
         }
 
         internal override void Draw_zm(Graphics g)
@@ -142,20 +142,21 @@ namespace DataReports
         }
     }
 
+    /// <summary>Shows its Text (its Name while that is empty).</summary>
     public class obtaDexLabel : obtaDexTextControl_zm
     {
         public override ControlType Type { get { return ControlType.Label; } }
+
+        internal override string DisplayText_zm
+        {
+            get { return FirstText_zm(Text); }
+        }
     }
 
     /// <summary>Shows its DataField (its Text or Name while that is empty).</summary>
     public class obtaDexTextBox : obtaDexTextControl_zm
     {
         public override ControlType Type { get { return ControlType.TextBox; } }
-
-        internal override string DisplayText_zm
-        {
-            get { return FirstText_zm(DataField, Text); }
-        }
     }
 
     public class obtaDexCheckBox : obtaDexTextControl_zm
@@ -163,11 +164,6 @@ namespace DataReports
         public override ControlType Type { get { return ControlType.CheckBox; } }
 
         public bool Checked { get; set; }
-
-        internal override string DisplayText_zm
-        {
-            get { return FirstText_zm(DataField, Text); }
-        }
 
         /// <summary>A box at the left, middle, with a tick when Checked; the text to its right.</summary>
         internal override void Draw_zm(Graphics g)
@@ -207,10 +203,7 @@ namespace DataReports
         {
             RectangleF r = Bounds;
             g.DrawRectangle(Pens.Black, r.X, r.Y, r.Width, r.Height);
-            using (Font f = new Font("Arial", 8f))
-            {
-                DrawText_zm(g, FirstText_zm(DataField), f, Color.Black, Color.Transparent, ContentAlignment.MiddleCenter, r);
-            }
+            DrawText_zm(g, FirstText_zm(DataField), _CaptionFont_pm, Color.Black, Color.Transparent, ContentAlignment.MiddleCenter, r);
         }
     }
 
