@@ -47,14 +47,8 @@ namespace DataReports.Design
             set
             {
                 _Groups_pm.Items.Clear();
-                if (value != null)
-                {
-                    _Groups_pm.Items.AddRange(value);
-                }
-                if (_Groups_pm.Items.Count > 0)
-                {
-                    _Groups_pm.SelectedIndex = 0;
-                }
+                _Groups_pm.Items.AddRange(value);
+                _Groups_pm.SelectedIndex = 0;
             }
         }
 
