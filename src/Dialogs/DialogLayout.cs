@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -42,6 +43,21 @@ namespace DataReports.Design
             label_pm.Location = new Point(left, top + 3);
             form.Controls.Add(label_pm);
             return label_pm;
+        }
+
+        /// <summary>A drop-down list of the items, the first one selected.</summary>
+        internal static ComboBox AddList(Form form, IEnumerable items, int left, int top, int width)
+        {
+            ComboBox list_pm = new ComboBox();
+            list_pm.DropDownStyle = ComboBoxStyle.DropDownList;
+            foreach (object item_pm in items)
+            {
+                list_pm.Items.Add(item_pm);
+            }
+            list_pm.SelectedIndex = 0;
+            list_pm.SetBounds(left, top, width, 21);
+            form.Controls.Add(list_pm);
+            return list_pm;
         }
     }
 }

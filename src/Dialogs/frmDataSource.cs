@@ -16,11 +16,7 @@ namespace DataReports.Design
             DialogLayout_zm.Setup(this, "Data Source", 440, 280);
 
             DialogLayout_zm.AddLabel(this, "Adapter:", 10, 12);
-            _AdapterType_pm = new ComboBox();
-            _AdapterType_pm.DropDownStyle = ComboBoxStyle.DropDownList;
-            _AdapterType_pm.Items.AddRange(new object[] { "oledb", "sql", "odbc" });
-            _AdapterType_pm.SelectedIndex = 0;
-            _AdapterType_pm.SetBounds(120, 12, 120, 21);
+            _AdapterType_pm = DialogLayout_zm.AddList(this, new string[] { "oledb", "sql", "odbc" }, 120, 12, 120);
 
             DialogLayout_zm.AddLabel(this, "Connection string:", 10, 42);
             _ConnectionString_pm = new TextBox();
@@ -33,7 +29,7 @@ namespace DataReports.Design
             _SqlCommandText_pm.ScrollBars = ScrollBars.Vertical;
             _SqlCommandText_pm.SetBounds(120, 72, 310, 160);
 
-            Controls.AddRange(new Control[] { _AdapterType_pm, _ConnectionString_pm, _SqlCommandText_pm });
+            Controls.AddRange(new Control[] { _ConnectionString_pm, _SqlCommandText_pm });
         }
 
         #region IDataSourceDialog

@@ -19,13 +19,7 @@ namespace DataReports.Design
             DialogLayout_zm.Setup(this, "Format Border", 260, 140);
 
             DialogLayout_zm.AddLabel(this, "Style:", 10, 12);
-            _LineStyle_pm = new ComboBox();
-            _LineStyle_pm.DropDownStyle = ComboBoxStyle.DropDownList;
-            foreach (LineStyle style_pm in Enum.GetValues(typeof(LineStyle)))
-            {
-                _LineStyle_pm.Items.Add(style_pm);
-            }
-            _LineStyle_pm.SetBounds(70, 12, 110, 21);
+            _LineStyle_pm = DialogLayout_zm.AddList(this, Enum.GetValues(typeof(LineStyle)), 70, 12, 110);
 
             DialogLayout_zm.AddLabel(this, "Colour:", 10, 42);
             _LineColor_pm = new Button();
@@ -41,7 +35,7 @@ namespace DataReports.Design
             _LineWeight_pm.Maximum = 20m;
             _LineWeight_pm.SetBounds(70, 72, 110, 21);
 
-            Controls.AddRange(new Control[] { _LineStyle_pm, _LineColor_pm, _LineWeight_pm });
+            Controls.AddRange(new Control[] { _LineColor_pm, _LineWeight_pm });
 
             Border = new Border();
         }

@@ -26,13 +26,7 @@ namespace DataReports.Design
             DialogLayout_zm.Setup(this, "Page Setup", 360, 250);
 
             DialogLayout_zm.AddLabel(this, "Paper:", 10, 12);
-            _PaperKind_pm = new ComboBox();
-            _PaperKind_pm.DropDownStyle = ComboBoxStyle.DropDownList;
-            foreach (PaperKind kind_pm in Enum.GetValues(typeof(PaperKind)))
-            {
-                _PaperKind_pm.Items.Add(kind_pm);
-            }
-            _PaperKind_pm.SetBounds(70, 12, 280, 21);
+            _PaperKind_pm = DialogLayout_zm.AddList(this, Enum.GetValues(typeof(PaperKind)), 70, 12, 280);
 
             DialogLayout_zm.AddLabel(this, "Width:", 10, 42);
             _PaperWidth_pm = NewInches_pm(70, 42);
@@ -61,7 +55,7 @@ namespace DataReports.Design
             DialogLayout_zm.AddLabel(this, "Bottom:", 190, 160);
             _Bottom_pm = NewInches_pm(250, 160);
 
-            Controls.AddRange(new Control[] { _PaperKind_pm, _Portrait_pm, _Landscape_pm });
+            Controls.AddRange(new Control[] { _Portrait_pm, _Landscape_pm });
             margins_pm.SendToBack();
 
             PageSetting = new PageSettings();
