@@ -26,14 +26,7 @@ namespace DataReports.Design
             DialogLayout_zm.Setup(this, "Page Setup", 360, 250);
 
             DialogLayout_zm.AddLabel(this, "Paper:", 10, 12);
-            _PaperKind_pm = new ComboBox();
-            _PaperKind_pm.DropDownStyle = ComboBoxStyle.DropDownList;
-            foreach (PaperKind kind_pm in Enum.GetValues(typeof(PaperKind)))
-            {
-                _PaperKind_pm.Items.Add(kind_pm);
-            }
-            _PaperKind_pm.SetBounds(70, 12, 280, 21);
-            _PaperKind_pm.SelectionChangeCommitted += new EventHandler(OnPaperKindChanged_pm);
+            _PaperKind_pm = DialogLayout_zm.AddList(this, Enum.GetValues(typeof(PaperKind)), 70, 12, 280);
 
             DialogLayout_zm.AddLabel(this, "Width:", 10, 42);
             _PaperWidth_pm = NewInches_pm(70, 42);
@@ -62,7 +55,7 @@ namespace DataReports.Design
             DialogLayout_zm.AddLabel(this, "Bottom:", 190, 160);
             _Bottom_pm = NewInches_pm(250, 160);
 
-            Controls.AddRange(new Control[] { _PaperKind_pm, _Portrait_pm, _Landscape_pm });
+            Controls.AddRange(new Control[] { _Portrait_pm, _Landscape_pm });
             margins_pm.SendToBack();
 
             PageSetting = new PageSettings();
@@ -79,7 +72,6 @@ namespace DataReports.Design
                 page_pm.PaperWidth = (float)_PaperWidth_pm.Value;
                 page_pm.PaperHeight = (float)_PaperHeight_pm.Value;
                 page_pm.Orientation = _Landscape_pm.Checked ? PageOrientation.Landscape : PageOrientation.Portrait;
-                page_pm.Margins = new Margins();
                 page_pm.Margins.Left = (float)_Left_pm.Value;
                 page_pm.Margins.Right = (float)_Right_pm.Value;
                 page_pm.Margins.Top = (float)_Top_pm.Value;
@@ -88,17 +80,15 @@ namespace DataReports.Design
             }
             set
             {
-                PageSettings page_pm = value == null ? new PageSettings() : value;
-                Margins margins_pm = page_pm.Margins == null ? new Margins() : page_pm.Margins;
-                _PaperKind_pm.SelectedItem = page_pm.PaperKind;
-                SetInches_pm(_PaperWidth_pm, page_pm.PaperWidth);
-                SetInches_pm(_PaperHeight_pm, page_pm.PaperHeight);
-                _Portrait_pm.Checked = page_pm.Orientation == PageOrientation.Portrait;
-                _Landscape_pm.Checked = page_pm.Orientation == PageOrientation.Landscape;
-                SetInches_pm(_Left_pm, margins_pm.Left);
-                SetInches_pm(_Right_pm, margins_pm.Right);
-                SetInches_pm(_Top_pm, margins_pm.Top);
-                SetInches_pm(_Bottom_pm, margins_pm.Bottom);
+                _PaperKind_pm.SelectedItem = value.PaperKind;
+                SetInches_pm(_PaperWidth_pm, value.PaperWidth);
+                SetInches_pm(_PaperHeight_pm, value.PaperHeight);
+                _Portrait_pm.Checked = value.Orientation == PageOrientation.Portrait;
+                _Landscape_pm.Checked = value.Orientation == PageOrientation.Landscape;
+                SetInches_pm(_Left_pm, value.Margins.Left);
+                SetInches_pm(_Right_pm, value.Margins.Right);
+                SetInches_pm(_Top_pm, value.Margins.Top);
+                SetInches_pm(_Bottom_pm, value.Margins.Bottom);
             }
         }
 
@@ -123,30 +113,6 @@ namespace DataReports.Design
         private static void SetInches_pm(NumericUpDown box_pm, float inches_pm)
         {
             box_pm.Value = Math.Min(box_pm.Maximum, Math.Max(box_pm.Minimum, (decimal)inches_pm));
-        }
-        #endregion
-
-        #region Event Handlers
-        /// <summary>A paper kind picked by the user brings its size in inches, for the common kinds.</summary>
-        private void OnPaperKindChanged_pm(object sender_pm, EventArgs e)
-        {
-            switch ((PaperKind)_PaperKind_pm.SelectedItem)
-            {
-                case PaperKind.Letter: SetSize_pm(8.5f, 11f); break;
-                case PaperKind.Legal: SetSize_pm(8.5f, 14f); break;
-                case PaperKind.Executive: SetSize_pm(7.25f, 10.5f); break;
-                case PaperKind.Tabloid: SetSize_pm(11f, 17f); break;
-                case PaperKind.A3: SetSize_pm(11.69f, 16.54f); break;
-                case PaperKind.A4: SetSize_pm(8.27f, 11.69f); break;
-                case PaperKind.A5: SetSize_pm(5.83f, 8.27f); break;
-                case PaperKind.B5: SetSize_pm(7.17f, 10.12f); break;
-            }
-        }
-
-        private void SetSize_pm(float width_pm, float height_pm)
-        {
-            SetInches_pm(_PaperWidth_pm, width_pm);
-            SetInches_pm(_PaperHeight_pm, height_pm);
         }
         #endregion
     }
