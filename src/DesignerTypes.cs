@@ -100,32 +100,25 @@ namespace DataReports.Design
 
         internal DesignerSection this[string sectionName]
         {
-            get
-            {
-                foreach (DesignerSection d in _Items_pm)
-                {
-                    if (d.Name == sectionName)
-                    {
-                        return d;
-                    }
-                }
-                return null;
-            }
+            get { return Find_pm(d => d.Name == sectionName); }
         }
 
+        /// <summary>The section's designer, or null when it has none.</summary>
         internal DesignerSection this[Section section]
         {
-            get
+            get { return Find_pm(d => d.Section == section); }
+        }
+
+        private DesignerSection Find_pm(Predicate<DesignerSection> match)
+        {
+            foreach (DesignerSection d in _Items_pm)
             {
-                foreach (DesignerSection d in _Items_pm)
+                if (match(d))
                 {
-                    if (d.Section == section)
-                    {
-                        return d;
-                    }
+                    return d;
                 }
-                return null;
             }
+            return null;
         }
 
         internal void Insert(int index, DesignerSection d)
