@@ -871,6 +871,7 @@ namespace DataReports.Design
                     RenderCrossSectionLine((CrossSectionLine)csControl, e);
             }
             e.Graphics.Clip = clip;
+            clip.Dispose();
         }
 
         private void PaintTopRuler_pm(object sender_pm, PaintEventArgs e)
@@ -885,6 +886,7 @@ namespace DataReports.Design
             this.DrawTopRuler_pm(g_pm);
 
             g_pm.Clip = oldRegion_pm;
+            oldRegion_pm.Dispose();
         }
 
         private void PaintSideBand_pm(object sender_pm, PaintEventArgs e)
@@ -917,7 +919,9 @@ namespace DataReports.Design
                 SelectionUI.DrawSelectionFrame(e.Graphics);
 
                 g_pm.Transform = oldTransform_pm;
+                oldTransform_pm.Dispose();
                 g_pm.Clip = oldRegion2_pm;
+                oldRegion2_pm.Dispose();
 
             }
             else if (AddControlUI.IsAddControl && AddControlUI.IsDragging)
@@ -937,7 +941,9 @@ namespace DataReports.Design
                 AddControlUI.DrawSelection(g_pm);
 
                 g_pm.Transform = oldTransform_pm;
+                oldTransform_pm.Dispose();
                 g_pm.Clip = oldRegion3_pm;
+                oldRegion3_pm.Dispose();
             }
             else if (_IsSelRect_pm)
             {
@@ -951,6 +957,7 @@ namespace DataReports.Design
             }
 
             e.Graphics.Clip = oldRegion_pm;
+            oldRegion_pm.Dispose();
         }
 
         private void PaintSizer_pm(Rectangle SizerRect_pm, PaintEventArgs e)
@@ -967,6 +974,7 @@ namespace DataReports.Design
             }
 
             e.Graphics.Clip = oldRegion_pm;
+            oldRegion_pm.Dispose();
         }
 
         private void DrawTopRuler_pm(Graphics g)
@@ -1542,6 +1550,7 @@ namespace DataReports.Design
                         Matrix mx = new Matrix();
                         mx.Translate(Report.Margins.Left * 96, 0f);
                         gp_pm.Transform(mx);
+                        mx.Dispose();
                     }
 
                     if (gp_pm.IsVisible(pt_pm))
@@ -2068,7 +2077,7 @@ namespace DataReports.Design
                         if (_Sections_pm.GetItem(SectionType.ReportHeader) != null)
                         {
                             Index1_pm = 1;
-                            Index2_pm = coll_Count;
+                            Index2_pm = coll_Count + 1;
                         }
                         else
                         {
@@ -2086,7 +2095,7 @@ namespace DataReports.Design
                     if (_Sections_pm.GetItem(SectionType.ReportHeader) == null)
                     {
                         Index1_pm = 0;
-                        Index2_pm = coll_Count + 1;
+                        Index2_pm = _Sections_pm.GetItem(SectionType.PageHeader) != null ? coll_Count : coll_Count + 1;
                     }
                     else
                     {
@@ -2171,14 +2180,14 @@ namespace DataReports.Design
                 else if (firstSection.Type == SectionType.ReportHeader)
                 {
                     Index1_pm = 0;
-                    Index2_pm = coll_Count - 2;
+                    Index2_pm = _Sections_pm.IndexOf(SectionType.ReportFooter) - 1;
                 }
                 else if (firstSection.Type == SectionType.PageHeader)
                 {
                     if (_Sections_pm.GetItem(SectionType.ReportHeader) != null)
                     {
                         Index1_pm = 1;
-                        Index2_pm = coll_Count - 3;
+                        Index2_pm = coll_Count - 2;
                     }
                     else
                     {
@@ -3265,6 +3274,7 @@ namespace DataReports.Design
                                 UpdateHitTestPath_pm(csb, rcControl_pm);
 
                                 g.Clip = clip;
+                                clip.Dispose();
                             }
 
 			                bLastRender = true;
@@ -3314,6 +3324,7 @@ namespace DataReports.Design
                         DataReports.obtaDexGraphics_zm.RenderLines_zm(ref g, pts_pm, csb.LineColor, csb.LineStyle, csb.LineWeight);
 
                         g.Clip = clip;
+                        clip.Dispose();
 
                         UpdateHitTestPath_pm(csb, pts_pm, CrossSectionVertex_zm.LeftBottom);
 
@@ -3404,6 +3415,7 @@ namespace DataReports.Design
 			                UpdateHitTestPath_pm(csl, x1, y1, x2, y2);
 
                         g.Clip = clip;
+                        clip.Dispose();
 
                         break;
                     }

@@ -185,7 +185,7 @@ namespace DataReports.Design {
 					MouseDownBand(this, e);
 				return true;
 
-			} else if (_BodyRect_pm.Contains(pt_pm)) {
+			} else if (ClipBody.Contains(pt_pm)) {
 
 				if (MouseState_pm == MouseState.Down)
 					MouseDownBody(this, e);
@@ -245,6 +245,7 @@ namespace DataReports.Design {
 			g.DrawImage(_SideImg_pm, 0, _SliderRect_pm.Y);
 
 			g.Clip = savedClip_pm;
+			savedClip_pm.Dispose();
 
 		}
 
@@ -285,6 +286,7 @@ namespace DataReports.Design {
 			g.DrawImage(_BodyImg_pm, _BodyRect_pm.X, _BodyRect_pm.Y);
 
 			g.Clip = savedClip_pm;
+			savedClip_pm.Dispose();
 
 		}
 		#endregion
@@ -344,6 +346,7 @@ namespace DataReports.Design {
 					g.DrawLine(SystemPens.ControlText, _SideX - 1f, i, _SideX + 1f, i);
 				}
 			}
+			g.Dispose();
 
         }
 
@@ -376,6 +379,7 @@ namespace DataReports.Design {
 			                                                                _BodyImg_pm.Height)));						
 
 			g.Restore(saveState);
+			g.Dispose();
 		}
 
 

@@ -792,7 +792,9 @@ namespace DataReports.Design
                 // 画出大小调整块
                 sc.DrawcSizerButton(g);
                 g.Transform = _orgMatrix_pm;
+                _orgMatrix_pm.Dispose();
                 g.Clip = _orgClip_pm;
+                _orgClip_pm.Dispose();
             }
         }
         /// <summary>
@@ -846,7 +848,9 @@ namespace DataReports.Design
                             g.DrawRectangle(_redPen_pm, sc.ResizeRect);
                         }
                         g.Transform = _orgMatrix_pm;
+                        _orgMatrix_pm.Dispose();
                         g.Clip = _orgClip_pm;
+                        _orgClip_pm.Dispose();
                     }
                 }
                 g.Restore(_state_pm);
@@ -1005,10 +1009,7 @@ namespace DataReports.Design
                             {
                                 all = true;
                             }
-                            else
-                            {
-                                properties["Width"].SetValue(sc.Control, (_width_pm > 0 && _width_pm > 6 ? _width_pm : 6));
-                            }
+                            properties["Width"].SetValue(sc.Control, (_width_pm > 0 && _width_pm > 6 ? _width_pm : 6));
                         }
                         if (dh_pm != 0)
                         {
@@ -1215,7 +1216,6 @@ namespace DataReports.Design
         {
             foreach (SelectedControl sc in _SelCollection_pm)
             {
-                sc.Control.Border = border_pm;
                 PropertyDescriptor pd = TypeDescriptor.GetProperties(sc.Control)["Border"];
                 pd.SetValue(sc.Control, border_pm);
             }
@@ -1343,6 +1343,7 @@ namespace DataReports.Design
                         {
                             Section _des_sel_Section_pm = _DesignSection_pm.Section;
                             BinaryFormatter _sf_pm = new BinaryFormatter();
+                            _sf_pm.Binder = new ClipboardBinder();
                             ((Stream)_oSerializedObject_pm).Seek(0, SeekOrigin.Begin);
                             object _sd_pm = _sf_pm.Deserialize((Stream)_oSerializedObject_pm);
                             ICollection objs = sz_pm.Deserialize(_sd_pm);
@@ -2228,7 +2229,7 @@ namespace DataReports.Design
             {
                 foreach (SelectedControl sc in _SelCollection_pm)
                 {
-                    if (sc.Control.Type == ControlType.Band) continue;
+                    if (sc.Control.Type == ControlType.Band | sc.Control.Type == ControlType.Line) continue;
                     _bounds_pm = sc.Control.Bounds;
                     _pathbounds_pm.AddRectangle(_bounds_pm);
                 }
@@ -2952,6 +2953,18 @@ namespace DataReports.Design
         /// <summary>
         /// 大小按钮
         /// </summary>
+        /// <summary>
+        /// CopySelection puts only a string on the clipboard, which the formatter reads without a binder;
+        /// any type named in the clipboard data is refused, so no other object graph is built.
+        /// </summary>
+        private class ClipboardBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                throw new System.Runtime.Serialization.SerializationException(typeName);
+            }
+        }
+
         private class SizerButton
         {
             private int _Index_pm;

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.ComponentModel.Design;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -109,6 +110,21 @@ namespace DataReports.Tests
                 Assert.False(BandMenu(f, "Detail", "Insert Page Header-Footer").Enabled);
                 Click(BandMenu(f, "Detail", "Insert Report Header-Footer"));
                 Assert.False(BandMenu(f, "Detail", "Insert Report Header-Footer").Enabled);
+
+                // The host's own adds and removes of a pair (an undo, say) keep the menu's order.
+                IDesignerHost host = (IDesignerHost)f.Designer.Report.Site.GetService(typeof(IDesignerHost));
+                Action<Action> inHost = a => { using (DesignerTransaction t = host.CreateTransaction("Undo")) { a(); t.Commit(); } };
+                Action<string, string> remove = (header, footer) => inHost(() => { host.DestroyComponent(f.Designer.Report.Sections[header]); host.DestroyComponent(f.Designer.Report.Sections[footer]); });
+                Action<Type, Type> add = (header, footer) => inHost(() => { host.CreateComponent(header, header.Name); host.CreateComponent(footer, footer.Name); });
+                remove("ReportHeader", "ReportFooter");
+                Assert.Equal("PH D PF", Names(f));
+                add(typeof(ReportHeader), typeof(ReportFooter));
+                Assert.Equal("RH PH D RF PF", Names(f));
+                remove("PageHeader", "PageFooter");
+                Assert.Equal("RH D RF", Names(f));
+                add(typeof(PageHeader), typeof(PageFooter));
+                Assert.Equal("RH PH D RF PF", Names(f));
+                AssertStacked(f);
                 TreeNode root = f.Designer.ReportExplorer.Nodes[0];
                 Assert.Equal(f.Designer.Report.Sections.Select(s => s.Name), root.Nodes.Cast<TreeNode>().Select(n => n.Text));
             }

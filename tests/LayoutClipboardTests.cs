@@ -4,6 +4,8 @@ using System.Data.Odbc;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Windows.Forms;
 using DataReports.Design;
@@ -195,6 +197,15 @@ namespace DataReports.Tests
             }
         }
 
+        [Serializable]
+        private sealed class Foreign : ISerializable
+        {
+            internal static bool Built;
+            public Foreign() { }
+            private Foreign(SerializationInfo info, StreamingContext context) { Built = true; }
+            public void GetObjectData(SerializationInfo info, StreamingContext context) { }
+        }
+
         [Fact]
         public void CopyThenPasteIntoAnotherBand_AddsAControlOfTheSameKindWithANewName()
         {
@@ -214,6 +225,13 @@ namespace DataReports.Tests
                 Assert.Same(copy, copy.Site.Container.Components[copy.Name]);
                 Assert.Equal(ShapeStyle.Ellipse, copy.Shape);
                 Assert.Same(shape, f.Designer.Report.Sections["Detail"].Controls["Oval"]);
+
+                // Another program's data under the same format: no type it names is built.
+                MemoryStream foreign = new MemoryStream();
+                new BinaryFormatter().Serialize(foreign, new Foreign());
+                Clipboard.SetDataObject(new DataObject("OBTADEX_CONTROLCOMPONENTS", foreign));
+                Assert.Throws<SerializationException>(() => f.Designer.Execute(CommandType.Paste));
+                Assert.False(Foreign.Built);
             }
         }
 

@@ -143,6 +143,19 @@ namespace DataReports.Tests
                 f.Drag("Detail", 4, 60, 400, 20);
                 Assert.Equal(new[] { "Label1", "Label2" }, Selected_pm(f));
                 Assert.Equal(2, f.Designer.SelectedControlCount);
+
+                // Scrolled right, Label1's left end lies under the ruler: a click there is the ruler's, not Label1's.
+                f.Click("Detail", 40, 110);
+                f.Form.Width = 700;
+                Application.DoEvents();
+                HScrollBar bar = f.Panel.Controls.OfType<HScrollBar>().Single();
+                bar.Value = 40;
+                typeof(ScrollBar).GetMethod("OnScroll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(bar, new object[] { new ScrollEventArgs(ScrollEventType.ThumbPosition, 40) });
+                f.Click(null, 10, f.Band("Detail").BodyTop + 20);
+                Assert.Equal(new[] { "Label3" }, Selected_pm(f));
+                f.Click(null, 30, f.Band("Detail").BodyTop + 20);
+                Assert.Equal(new[] { "Label1" }, Selected_pm(f));
             }
         }
 
