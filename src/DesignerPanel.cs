@@ -2077,13 +2077,13 @@ namespace DataReports.Design
                         if (_Sections_pm.GetItem(SectionType.ReportHeader) != null)
                         {
                             Index1_pm = 1;
-                            Index2_pm = coll_Count + 1;
                         }
                         else
                         {
                             Index1_pm = 0;
-                            Index2_pm = coll_Count + 1;
                         }
+                        // The page footer goes last, as AddSection puts it.
+                        Index2_pm = coll_Count + 1;
                     }
                     else
                     {

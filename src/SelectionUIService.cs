@@ -2951,9 +2951,6 @@ namespace DataReports.Design
         }
 
         /// <summary>
-        /// 大小按钮
-        /// </summary>
-        /// <summary>
         /// CopySelection puts only a string on the clipboard, which the formatter reads without a binder;
         /// any type named in the clipboard data is refused, so no other object graph is built.
         /// </summary>
@@ -2965,6 +2962,9 @@ namespace DataReports.Design
             }
         }
 
+        /// <summary>
+        /// 大小按钮
+        /// </summary>
         private class SizerButton
         {
             private int _Index_pm;
